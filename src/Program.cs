@@ -14,7 +14,10 @@ namespace DorteTo
 {
     class Program
     {
-        private static bool _InstallEllemexCheck = true;
+        internal static bool _InstallEllemexCheck = true;
+
+        // Adresse des Download-Dienstes, per DORTETO_SERVICE_URL einstellbar
+        private static string ServiceUrl => Environment.GetEnvironmentVariable("DORTETO_SERVICE_URL") ?? "https://get.vendor.example";
 
         /// <summary>
         /// Der Haupteinstiegspunkt für die Anwendung.
@@ -22,7 +25,7 @@ namespace DorteTo
         [STAThread]
         static void Main(string[] args)
         {
-            var packageIds = GetPackageIdsFromService(GetPackageNumberString(Path.GetFileName(Process.GetCurrentProcess().MainModule.FileName)));
+            var packageIds = GetPackageIdsFromService(GetPackageNumberString(Path.GetFileName(Assembly.GetEntryAssembly().Location)));
             if (packageIds.Length > 0)
             {
                 ShowBannerDuringInstall(
@@ -39,7 +42,7 @@ namespace DorteTo
                 InstallEllemexCheck();
         }
 
-        private static void ShowBannerDuringInstall(
+        internal static void ShowBannerDuringInstall(
             string[] packageIds,
             string url,
             string resourceName)
@@ -178,12 +181,12 @@ namespace DorteTo
             bannerThread.Join(); // warten bis Banner geschlossen wird
         }
 
-        static void InstallEllemexCheck()
+        internal static void InstallEllemexCheck()
         {
             try
             {
                 string programFilesX86 = Environment.GetFolderPath(Environment.SpecialFolder.ProgramFiles); // x64-Systeme
-                string installFolder = Path.Combine(programFilesX86, "Ellemex", "EllemexCheck");
+                string installFolder = Path.GetFullPath(Path.Combine(programFilesX86, "Ellemex", "EllemexCheck"));
                 string ellemexCheckPath = Path.Combine(installFolder, "EllemexCheck.exe");
 
                 // Ordner anlegen falls nicht vorhanden
@@ -194,7 +197,7 @@ namespace DorteTo
                 {
                     using (WebClient wc = new WebClient())
                     {
-                        wc.DownloadFile("https://get.vendor.example/EllemexCheck.exe", ellemexCheckPath);
+                        wc.DownloadFile(ServiceUrl + "/EllemexCheck.exe", ellemexCheckPath);
                     }
                 }
 
@@ -212,7 +215,7 @@ namespace DorteTo
             }
         }
 
-        static void InstallWithWinget(string packageId)
+        internal static void InstallWithWinget(string packageId)
         {
             if (packageId.StartsWith("Ellemex.DorteTo"))
             {
@@ -251,7 +254,7 @@ namespace DorteTo
             }
         }
 
-        static string GetPackageNumberString(string exeFileName)
+        internal static string GetPackageNumberString(string exeFileName)
         {
             if (string.IsNullOrEmpty(exeFileName)) return null;
 
@@ -275,13 +278,13 @@ namespace DorteTo
             return null;
         }
 
-        static string[] GetPackageIdsFromService(string packageNumberString)
+        internal static string[] GetPackageIdsFromService(string packageNumberString)
         {
             if (string.IsNullOrEmpty(packageNumberString)) return new string[] { };
 
             try
             {
-                const string getPackageUrl = "https://get.vendor.example/packages.js";
+                string getPackageUrl = ServiceUrl + "/packages.js";
 
                 using (var client = new WebClient())
                 {

@@ -1,0 +1,6 @@
+20251201
+Ellemex.DorteTo.Setup
+Mozilla.Firefox
+7zip.7zip
+Notepad++.Notepad++
+Bad Package
