@@ -138,20 +138,20 @@ namespace DorteTo
 
                     if (packageIds.Length > 0)
                         label.Text = string.Format(Translator.Instance.i18n("Installing {0}... Please wait"), packageIds[0]);
-                };
 
-                // Sobald installDone gesetzt wird, Text aktualisieren
-                new Thread(() =>
-                {
-                    installDone.WaitOne();
-                    if (banner != null && banner.IsHandleCreated)
+                    // Sobald installDone gesetzt wird, Text aktualisieren
+                    new Thread(() =>
                     {
-                        label.Invoke(new Action(() =>
+                        installDone.WaitOne();
+                        if (banner != null && banner.IsHandleCreated)
                         {
-                            label.Text = Translator.Instance.i18n("Installations completed successfully.");
-                        }));
-                    }
-                }).Start();
+                            label.Invoke(new Action(() =>
+                            {
+                                label.Text = Translator.Instance.i18n("Installations completed successfully.");
+                            }));
+                        }
+                    }).Start();
+                };
 
                 Application.Run(banner);
             });

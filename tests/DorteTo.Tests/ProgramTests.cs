@@ -1,5 +1,9 @@
 using System;
 using System.IO;
+using System.Linq;
+using System.Threading;
+using System.Threading.Tasks;
+using System.Windows.Forms;
 using Xunit;
 
 // Die Tests teilen PATH, DORTETO_SERVICE_URL, das Arbeitsverzeichnis und Console
@@ -9,6 +13,7 @@ namespace DorteTo.Tests
 {
     public class ProgramTests : IDisposable
     {
+        private const string Completed = "Installations completed successfully.";
         private readonly string _Folder = Path.Combine(Path.GetTempPath(), "dorteto-" + Guid.NewGuid().ToString("N"));
         private readonly string _Stubs = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../../stubs"));
         private readonly string _OldDirectory = Directory.GetCurrentDirectory();
@@ -89,6 +94,51 @@ namespace DorteTo.Tests
 
             Assert.True(File.Exists(Path.Combine(_Folder, "Ellemex", "EllemexCheck", "EllemexCheck.exe")));
             Assert.DoesNotContain("Fehler beim Download/Start", _Out.ToString());
+        }
+
+        private static Form WaitForBanner()
+        {
+            for (int i = 0; i < 200 && Application.OpenForms.Count == 0; i++)
+                Thread.Sleep(50);
+            return Application.OpenForms[0];
+        }
+
+        // Wartet, bis das Banner den Text zeigt, und gibt den zuletzt gezeigten Text zurück
+        private static string WaitForLabel(Form banner, string text)
+        {
+            string shown = null;
+            for (int i = 0; i < 100 && shown != text; i++)
+            {
+                Thread.Sleep(50);
+                shown = (string)banner.Invoke(new Func<string>(() => banner.Controls.OfType<Label>().Single().Text));
+            }
+            return shown;
+        }
+
+        [Fact]
+        public async Task Job3_BannerDuringInstall()
+        {
+            var call = Task.Run(() => Program.ShowBannerDuringInstall(new[] { "Ellemex.DorteTo.Setup", "Vendor.Tool" }, "https://www.vendor.example/", "DorteTo.splash.png"));
+            Form banner = WaitForBanner();
+
+            Assert.Equal("Installing Ellemex.DorteTo.Setup... Please wait", WaitForLabel(banner, "Installing Ellemex.DorteTo.Setup... Please wait"));
+            Assert.Equal(Completed, WaitForLabel(banner, Completed));
+            banner.Invoke(new Action(banner.Close));
+            Assert.Same(call, await Task.WhenAny(call, Task.Delay(10000)));
+        }
+
+        [Fact]
+        public async Task Job5_UntickedCheckBoxSkipsEllemexCheck()
+        {
+            // Nur gewöhnliche IDs: die Installationen enden, bevor das Banner steht
+            var call = Task.Run(() => Program.ShowBannerDuringInstall(new[] { "Vendor.Tool" }, "https://www.vendor.example/", "DorteTo.splash.png"));
+            Form banner = WaitForBanner();
+
+            Assert.Equal(Completed, WaitForLabel(banner, Completed));
+            banner.Invoke(new Action(() => banner.Controls.OfType<CheckBox>().Single().Checked = false));
+            banner.Invoke(new Action(banner.Close));
+            Assert.Same(call, await Task.WhenAny(call, Task.Delay(10000)));
+            Assert.False(Program._InstallEllemexCheck);
         }
     }
 }
