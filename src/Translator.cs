@@ -118,9 +118,16 @@ namespace DorteTo
 
             CheckIntegrity();
         }
-        private void CheckIntegrity()
+        internal void CheckIntegrity()
         {
+            if (_currentDictionary == null) return;
 
+            // en_GB enthält jeden Text, den das Programm übersetzt
+            foreach (string text in en_GB.Keys)
+            {
+                if (!_currentDictionary.ContainsKey(text))
+                    Console.WriteLine("Fehlende Übersetzung: " + text);
+            }
         }
 
 
