@@ -13,7 +13,7 @@ namespace DorteTo.Tests
 {
     public class ProgramTests : IDisposable
     {
-        private const string Completed = "Installations completed successfully.";
+        private static readonly string Completed = Translator.Instance.i18n("Installations completed successfully.");
         private readonly string _Folder = Path.Combine(Path.GetTempPath(), "dorteto-" + Guid.NewGuid().ToString("N"));
         private readonly string _Stubs = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../../stubs"));
         private readonly string _OldDirectory = Directory.GetCurrentDirectory();
@@ -121,7 +121,8 @@ namespace DorteTo.Tests
             var call = Task.Run(() => Program.ShowBannerDuringInstall(new[] { "Ellemex.DorteTo.Setup", "Vendor.Tool" }, "https://www.vendor.example/", "DorteTo.splash.png"));
             Form banner = WaitForBanner();
 
-            Assert.Equal("Installing Ellemex.DorteTo.Setup... Please wait", WaitForLabel(banner, "Installing Ellemex.DorteTo.Setup... Please wait"));
+            string installing = string.Format(Translator.Instance.i18n("Installing {0}... Please wait"), "Ellemex.DorteTo.Setup");
+            Assert.Equal(installing, WaitForLabel(banner, installing));
             Assert.Equal(Completed, WaitForLabel(banner, Completed));
             banner.Invoke(new Action(banner.Close));
             Assert.Same(call, await Task.WhenAny(call, Task.Delay(10000)));
