@@ -185,8 +185,8 @@ namespace DorteTo
         {
             try
             {
-                string programFilesX86 = Environment.GetFolderPath(Environment.SpecialFolder.ProgramFiles); // x64-Systeme
-                string installFolder = Path.GetFullPath(Path.Combine(programFilesX86, "Ellemex", "EllemexCheck"));
+                string programFiles = Environment.GetFolderPath(Environment.SpecialFolder.ProgramFiles); // x64-Systeme
+                string installFolder = Path.GetFullPath(Path.Combine(programFiles, "Ellemex", "EllemexCheck"));
                 string ellemexCheckPath = Path.Combine(installFolder, "EllemexCheck.exe");
 
                 // Ordner anlegen falls nicht vorhanden
